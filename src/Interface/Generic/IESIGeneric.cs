@@ -1,0 +1,31 @@
+using SyreRia.ESI.Return.Generic;
+
+namespace SyreRia.ESI.Interface.Generic
+{
+    public interface IESIData<TData>
+    {
+        TData Data { get; }
+    }
+
+    public interface IESILoadScope<TData>
+    {
+        void LoadScope(System.Action<SyreRia.ESI.Instance.Generic.ESIInstanceBase<TData>> esiAction);
+    }
+
+    public interface IESILoadData<TData>
+    {
+        void LoadData(TData data);
+    }
+
+    /// <summary>
+    /// Typed counterpart of IESIExecute. The controller implements both, and both return the same
+    /// result.
+    /// </summary>
+    public interface IESIExecute<TData>
+    {
+        #region Methods
+        ESIReturn<TData> Execute();
+        #endregion
+    }
+
+}
