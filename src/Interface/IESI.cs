@@ -48,6 +48,10 @@ namespace SyreRia.ESI.Interface
         Action<IESIEndType> OnFailure { get; set; }
     }
 
+    public interface IESIReturnBase : IESIEndType, IESISuccess, IESIValidate
+    {
+    }
+
     /// <summary>
     /// Non-generic form so that runs over different data types can be called alike; the result must
     /// be cast to reach Data.

@@ -17,6 +17,20 @@ namespace SyreRia.ESI.Interface.Generic
         void LoadData(TData data);
     }
 
+    public interface IESIConfigurationBusiness<TData> : IESIData<TData>, IESILoadData<TData>, IESIEndType, IESISuccess,
+        IESIOnSuccess, IESIOnFailure, IESIOnException
+    {
+    }
+
+    public interface IESIConfigurationRepository<TData> : IESIData<TData>, IESILoadData<TData>, IESIEndType, IESISuccess,
+        IESIOnException
+    {
+    }
+
+    public interface IESIConfigurationController<TData> : IESIData<TData>, IESILoadData<TData>, IESILoadScope<TData>
+    {
+    }
+
     /// <summary>
     /// Typed counterpart of IESIExecute. The controller implements both, and both return the same
     /// result.
