@@ -199,29 +199,24 @@ namespace SyreRia.ESI.Tests
         [Fact]
         public void Scope_end_skips_the_rest_of_its_scope_and_a_throw_ends_the_run()
         {
-            var scoped = new Flow(new Data(), c =>
-            {
-                c.LoadScope(scope =>
+            ESIReturn<Data> Run<TStep>(int value) where TStep : ESIBusinessBase<Data>, new() =>
+                new Flow(new Data { Value = value }, c =>
                 {
-                    scope.AddBusiness<AddOne>();
-                    scope.AddBusiness<EndScope>();
-                    scope.AddBusiness<AddOne>();
-                });
-                c.LoadScope(scope => scope.AddRepository<TimesTwo>());
-            }).Execute();
+                    c.LoadScope(scope =>
+                    {
+                        scope.AddBusiness<AddOne>();
+                        scope.AddBusiness<TStep>();
+                        scope.AddBusiness<AddOne>();
+                    });
+                    c.LoadScope(scope => scope.AddRepository<TimesTwo>());
+                }).Execute();
+
+            var scoped = Run<EndScope>(0);
             Assert.Equal("bEr", scoped.Data.Trace);
             Assert.Equal(2, scoped.Data.Value);
 
-            var thrown = new Flow(new Data { Value = 2 }, c =>
-            {
-                c.LoadScope(scope =>
-                {
-                    scope.AddBusiness<Outcome>();
-                    scope.AddBusiness<AddOne>();
-                });
-                c.LoadScope(scope => scope.AddRepository<TimesTwo>());
-            }).Execute();
-            Assert.Equal("X:boom", thrown.Data.Trace);
+            var thrown = Run<Outcome>(1);
+            Assert.Equal("bX:boom", thrown.Data.Trace);
             Assert.Equal(2, thrown.Data.Value);
         }
 
