@@ -75,7 +75,6 @@ namespace SyreRia.ESI.Tests
 
     public class RunController : ESIControllerBase<Data>
     {
-        public RunController() { }
         public RunController(Data data) : base(data) { }
 
         protected override void OnExecute(IESIConfigurationController<Data> esiConfiguration)
