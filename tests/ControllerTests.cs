@@ -263,6 +263,9 @@ namespace SyreRia.ESI.Tests
             Assert.Equal(2, own.Data.Value);
             Assert.Equal("b", own.Data.Trace);
             Assert.False(own.Success);
+
+            var onlyOwn = new Flow(new Data { Value = 3 }, c => c.LoadScope(scope => scope.AddBusiness<AddOne, Data>(new Data()))).Execute();
+            Assert.Equal(3, onlyOwn.Data.Value);
         }
 
         [Fact]

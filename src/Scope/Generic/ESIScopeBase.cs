@@ -118,9 +118,12 @@ namespace SyreRia.ESI.Scope.Generic
             }
             else
             {
-                // Steps from ListESIExecute only change EndType and Success on this object; its
-                // Data and exceptions stay as they were.
+                // The result starts as the parameter, as above. Steps from ListESIExecute only
+                // change EndType and Success on this object; its Data and exceptions stay as they were.
                 var esiReturn = SyreRia.ESI.Return.Generic.ESIReturn<TData>.CreateInstance();
+                esiReturn.Data = ESIParameter.Data;
+                esiReturn.EndType = ESIParameter.EndType;
+                esiReturn.Success = ESIParameter.Success;
                 foreach (var esiScopeData in ListESIScopeData)
                 {
                     if (esiScopeData == null)
