@@ -20,10 +20,10 @@ namespace SyreRia.ESI.Framework
         /// Returns the first attribute whose type is exactly ESITransactionScopeAttribute, or null
         /// when there is none. Subclasses of the attribute do not match.
         /// </summary>
-        internal ESITransactionScopeAttribute ESITransactionScope(Type typeAttribute)
+        internal ESITransactionScopeAttribute ESITransactionScope(Type type)
         {
             ESITransactionScopeAttribute esiTransactionScope = null;
-            var listAttribute = Attribute.GetCustomAttributes(typeAttribute);
+            var listAttribute = Attribute.GetCustomAttributes(type);
 
             if (listAttribute != null)
                 foreach (var esiAttribute in listAttribute)
